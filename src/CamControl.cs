@@ -120,6 +120,7 @@ public class CamControl : MonoBehaviour
 
 		transform.rotation = Quaternion.Euler(angleY, angleX, 0f);
 		transform.position = CalcPos();
+		UpdateFocus();
 
 		// Deltas decay every frame so input coasts to a stop. Zoom decays faster than drag and
 		// pan.

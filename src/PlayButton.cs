@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PlayButton : MonoBehaviour
+{
+	public void SetPlaying(bool playing)
+	{
+		GetComponent<ButtonWithText>().text.text = playing ? "Stop" : "Play";
+	}
+}

@@ -1,0 +1,1 @@
+public enum VRKeyboardMode { save, screenshot, photo, export }
