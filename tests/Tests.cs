@@ -95,16 +95,20 @@ public class Tests : IDisposable
 	}
 
 	[Fact]
-	public void TwoFingersZoomOrPanAndBlockOrbiting()
+	public void TwoFingersZoomOrPanAndBlockOrbitingAndHovering()
 	{
 		Scene.Build(false, root);
-		Run("touch 100 100 200 100", "touch 60 100 240 100", "drag 100 50");
+		Run("touch 100 100 200 100", "call GameView.OnMouseEnter", "touch 60 100 240 100", "drag 100 50");
+		Assert.False(GameView.inst.isOver);
 		Assert.True(TouchControl.inst.isZooming && CamControl.inst.distance < 8);
 		Run("touch", "touch 100 100 200 100", "touch 120 110 220 110", "drag 100 50");
 		Assert.True(TouchControl.inst.isPanning && CamControl.inst.offsetPos.magnitude > 0);
 		Assert.Equal(-45f, CamControl.inst.angleX);
-		Run("touch");
+		Run("touch", "call GameView.OnMouseEnter");
 		Assert.False(TouchControl.inst.isPanning || TouchControl.inst.isZooming);
+		Assert.True(GameView.inst.isOver);
+		Run("call GameView.SetActive false");
+		Assert.False(GameView.inst.isOver || GameView.inst.GetComponent<UnityEngine.UI.Image>().enabled);
 	}
 
 	[Fact]
