@@ -232,7 +232,7 @@ namespace UnityEngine
 		// a nested IEnumerator runs at once.
 		internal void Step()
 		{
-			if (Time.time < until || waitFor != null && !waitFor.done) return;
+			if (done || Time.time < until || waitFor != null && !waitFor.done) return;
 			try
 			{
 				while (stack.Count > 0)

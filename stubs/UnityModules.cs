@@ -204,7 +204,7 @@ namespace UnityEngine
 		public Material material => own ??= new Material(shared);
 		internal override void OnCloned()
 		{
-			shared = material;
+			shared = own ?? shared;
 			own = null;
 		}
 
