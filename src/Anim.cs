@@ -92,7 +92,9 @@ public class Anim : MonoBehaviour
 
         Destroy(steps[CurStep].gameObject);
         steps.RemoveAt(CurStep);
-        if (CurStep > steps.Count - 1) CurStep = steps.Count - 1;
+        // None left: the field is set as in Clear
+        if (steps.Count == 0) { curStep = -1; UpdateModuleColors(); Global.inst.UpdateFloorColor(); }
+        else if (CurStep > steps.Count - 1) CurStep = steps.Count - 1;
         else CurStep = CurStep; // Just to set everything up
         UpdateScrollContent();
         UpdateButtons();
@@ -244,12 +246,12 @@ public class Anim : MonoBehaviour
         UI.inst.animFadeTime.text = steps[CurStep].fade.ToString("F2");
         // Each +/- button is disabled once another 0.25 change would pass the 0.1 to 9.9 range.
         // The handlers below do not clamp, so only these limits keep the values in range.
-        UI.inst.animFadeMinus.SetInteractable(steps[CurStep].fade > 0.1f);
-        UI.inst.animFadePlus.SetInteractable(steps[CurStep].fade < 9.9f);
+        UI.inst.animFadeMinus.SetInteractable(steps[CurStep].fade - 0.25f >= 0.1f);
+        UI.inst.animFadePlus.SetInteractable(steps[CurStep].fade + 0.25f <= 9.9f);
 
         UI.inst.animHoldTime.text = steps[CurStep].hold.ToString("F2");
-        UI.inst.animHoldMinus.SetInteractable(steps[CurStep].hold > 0.1f);
-        UI.inst.animHoldPlus.SetInteractable(steps[CurStep].hold < 9.9f);
+        UI.inst.animHoldMinus.SetInteractable(steps[CurStep].hold - 0.25f >= 0.1f);
+        UI.inst.animHoldPlus.SetInteractable(steps[CurStep].hold + 0.25f <= 9.9f);
     }
 
     // Fade time (fade out)

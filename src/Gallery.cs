@@ -185,7 +185,15 @@ public class Gallery : MonoBehaviour
         yield return new WaitForSeconds(0.25f);
 
         foreach(ButtonWithText button in buttons)
+        {
+            // Loaded thumbnails go too, all but the environment shown
+            if(button.image.sprite != noPicSprite)
+            {
+                Destroy(button.image.sprite);
+                if(button.image.sprite.texture != Global.inst.envBackdrop.material.mainTexture) Destroy(button.image.sprite.texture);
+            }
             Destroy(button.gameObject);
+        }
         buttons.Clear();
 
         // After buttons have faded away, do close anim (scroll bar slides back to right, background faded)

@@ -49,6 +49,7 @@ public class Global : MonoBehaviour
 
 	public void LoadEnv(Texture2D tex)
 	{
+		if (isEnvLoaded) Destroy(envBackdrop.material.mainTexture);
 		envBackdrop.material.mainTexture = tex;
 		isEnvLoaded = true;
 	}

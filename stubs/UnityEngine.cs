@@ -277,7 +277,7 @@ namespace UnityEngine
 		{
 			o.destroyed = true;
 			if (o is Component c) { c.gameObject.components.Remove(c); return; }
-			var g = (GameObject)o;
+			if (o is not GameObject g) return;
 			g.transform.parent?.children.Remove(g.transform);
 			GameObject.all.Remove(g);
 			foreach (Component k in g.components) k.destroyed = true;

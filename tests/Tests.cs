@@ -43,7 +43,7 @@ public class Tests : IDisposable
 		Scene.Build(false, root);
 		Run("click Add", "click Add", "click Add", "click 2", "click Color2", "click 3", "click Color3", "click 2");
 		Run(Times(20, "click FadeMinus"));
-		Assert.Equal(("0.00", false), (UI.inst.animFadeTime.text, UI.inst.animFadeMinus.isInteractable));
+		Assert.Equal(("0.25", false), (UI.inst.animFadeTime.text, UI.inst.animFadeMinus.isInteractable));
 		Run("click Play", "wait 2");
 		Assert.Equal(2, Anim.inst.CurStep);
 		Color floor = Global.inst.floor.material.color;  // Mid-fade from green to blue
@@ -54,6 +54,8 @@ public class Tests : IDisposable
 		Run("click Play", "click 2", "click Remove");
 		Assert.Equal(new[] { 1, 3, -1 }, Global.inst.style.colors.Take(3));
 		Assert.Equal(new[] { "1", "2" }, Anim.inst.steps.Select(s => s.button.text.text));
+		Run("click Remove", "click Remove");
+		Assert.Equal((-1, Color.white, 70f), (Anim.inst.CurStep, Global.inst.floor.material.color, UI.inst.animScrollContent.sizeDelta.x));
 	}
 
 	[Fact]
@@ -151,11 +153,12 @@ public class Tests : IDisposable
 		ButtonWithText[] buttons = Gallery.inst.buttons.OrderBy(b => b.text.text).ToArray();
 		Assert.Equal(new[] { "One", "Two" }, buttons.Select(b => b.text.text));
 		Assert.Same(Gallery.inst.noPicSprite, buttons[0].image.sprite);
-		Assert.Equal(3, buttons[1].image.sprite.texture.width);
+		Texture2D thumb = buttons[1].image.sprite.texture;
+		Assert.Equal(3, thumb.width);
 		Assert.All(buttons, b => Assert.True(b.isInteractable && b.GetComponent<CanvasGroup>().alpha == 1));
 
 		Run("click One", "wait 1");
-		Assert.False(Gallery.inst.isOpen());
+		Assert.False(Gallery.inst.isOpen() || thumb != null);
 		Assert.Equal(new[] { 0f, 4f }, Global.inst.modules.Select(m => m.transform.position.x));
 		Assert.Equal(new[] { (2f, 1f), (1f, 0.5f) }, Anim.inst.steps.Select(s => (s.fade, s.hold)));
 		Assert.Equal((2, 3, 2f), (Global.inst.style.colors[0], Global.inst.style.colors[1], Global.inst.bounds.center.x));
@@ -171,7 +174,10 @@ public class Tests : IDisposable
 		Assert.False(Global.inst.isEnvOn || Gallery.inst.isOpen());
 		Run("call Global.ToggleEnv", "wait 1", "click Sky", "wait 1");
 		Assert.True(Global.inst.isEnvOn && Global.inst.isEnvLoaded);
-		Assert.Equal(4, Global.inst.envBackdrop.material.mainTexture.width);
+		Texture2D sky = Global.inst.envBackdrop.material.mainTexture;
+		Assert.Equal(4, sky.width);
+		Run("call Gallery.OpenGallery true", "wait 1", "click Sky", "wait 1");
+		Assert.True(sky == null && Global.inst.envBackdrop.material.mainTexture != null);
 	}
 
 	[Fact]
