@@ -116,7 +116,7 @@ public class Global : MonoBehaviour
 	}
 
 	// Every module's mesh in world space, as Wavefront OBJ; a module a frame
-	public IEnumerator сrExportOBJ(string path)
+	public IEnumerator crExportOBJ(string path)
 	{
 		StringBuilder obj = new StringBuilder();
 		int first = 1;

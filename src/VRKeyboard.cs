@@ -149,7 +149,7 @@ public class VRKeyboard : MonoBehaviour
 				string exportPath = Application.dataPath + "/../" + curName + "." + ext;
 
 				Debug.Log("Exporting to " + exportPath);
-				Global.inst.StartCoroutine(Global.inst.сrExportOBJ(exportPath));
+				Global.inst.StartCoroutine(Global.inst.crExportOBJ(exportPath));
 				CloseKeyboard();
 				break;
 		}
