@@ -144,7 +144,7 @@ public class Anim : MonoBehaviour
                 foreach (Module m in Global.inst.modules) m.style.colors[stepButton.Id] = m.style.colors[CurStep];
                 // When a step is selected, the new step copies its timings and colours instead of
                 // the default colour 1.
-                Global.inst.style.colors[stepButton.Id] = Global.inst.style.colors[stepButton.Id] = Global.inst.style.colors[CurStep];
+                Global.inst.style.colors[stepButton.Id] = Global.inst.style.colors[CurStep];
             }
             CurStep = steps.IndexOf(stepButton);
 

@@ -207,7 +207,7 @@ public class CamControl : MonoBehaviour
 
 		Matrix4x4 srcMatrix = camera.projectionMatrix;
 
-		float aspect = (float)Screen.width / (float)Screen.height;
+		float aspect = (float)Screen.width / Screen.height;
 		// This is the half-height at the current distance. It is the same value used for
 		// orthographicSize afterwards, so the switch does not jump.
 		float frustumHeight = distance * Mathf.Tan(0.5f * camera.fieldOfView * Mathf.Deg2Rad);

@@ -77,7 +77,6 @@ public class Gallery : MonoBehaviour
         // Throws if the folder does not exist, which would stop the coroutine before any button is
         // spawned.
         string[] files = Directory.GetFiles(isEnvMode ? envFolder : galleryFolder);
-        float imgDelay = 0;
         // Go through all gallery files
         for(int i = 0; i < files.Length; ++i)
         {
@@ -106,14 +105,11 @@ public class Gallery : MonoBehaviour
             if(isEnvMode) imgFile = files[i];
             if(File.Exists(imgFile))
             {
-                Texture2D tex = null;
-                byte[] imgData = File.ReadAllBytes(imgFile);
-
                 // The 2x2 size is only a starting value; LoadImage resizes the texture to the
                 // decoded image.
-                tex = new Texture2D(2, 2, TextureFormat.RGB24, false);
+                Texture2D tex = new Texture2D(2, 2, TextureFormat.RGB24, false);
                 tex.wrapMode = TextureWrapMode.Clamp;
-                tex.LoadImage(imgData);
+                tex.LoadImage(File.ReadAllBytes(imgFile));
 
                 // The full texture is kept on the button so the environment can be applied when it
                 // is opened.

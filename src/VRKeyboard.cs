@@ -140,7 +140,7 @@ public class VRKeyboard : MonoBehaviour
 				
 				int resWidth = 6000; 
 				// Height keeps the screen aspect. For example, 1920x1080 gives 6000 x 3375.
-				int resHeight = (int)(6000f*((float)Screen.height/(float)Screen.width));
+				int resHeight = (int)(resWidth*((float)Screen.height/Screen.width));
 				Global.inst.StartCoroutine(Global.inst.crTakePhoto(photoPath, resWidth, resHeight));
 				CloseKeyboard();
 				break;
