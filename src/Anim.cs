@@ -107,7 +107,7 @@ public class Anim : MonoBehaviour
     //   if user added it - it should immediately go to it
     public void AddStep(bool byUser = true)
     {
-        // Caps the list at 100 steps, presumably to match the size of the per-step colour arrays.
+        // Caps the list at 100 steps, the size of the per-step colour arrays.
         if(steps.Count == 100) return;
 
         GameObject go = Instantiate(stepButtonPrefab);
